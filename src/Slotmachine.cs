@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using RENNONEX.Core.Widgets;
-using RENNONEX.Core.Input;
 using RENNONEX.Core;
 using RENNONEX.Core.Logic;
 using RENNONEX.Core.Interfaces;
