@@ -103,7 +103,8 @@ namespace Fruitizer.Reels
 
         public override void Draw(SpriteBatch spriteBatch)
         {
-            Render(spriteBatch);
+            if (visstate)
+                Render(spriteBatch);
             base.Draw(spriteBatch);
         }
         
