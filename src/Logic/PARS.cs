@@ -5,14 +5,15 @@ namespace Fruitizer.Logic
     /// </summary>
     public class PARS
     {
-        // 0 Cherry, 1 Lemon, 2 Orange, 3 Plum, 4 Grapes, 5 Melon, 6 Seven, 7 Bonus
+        // 0 Cherry, 1 Lemon, 2 Orange, 3 Plum, 4 Grapes, 5 Melon, 6 Seven, 7 Bonus; the low
+        // symbols are common, the bonus twice on the first three reels
         private static readonly int[][] reelStrips = new int[][]
         {
-            new int[] { 0, 1, 2, 0, 3, 7, 1, 4, 0, 2, 5, 1, 3, 6, 0, 2, 7, 4, 1, 5 },
-            new int[] { 1, 0, 3, 2, 7, 0, 4, 1, 5, 2, 0, 6, 3, 1, 7, 2, 0, 4, 5, 1 },
-            new int[] { 2, 0, 1, 4, 3, 0, 7, 5, 1, 2, 6, 0, 3, 1, 4, 2, 0, 5, 3, 1, 6 },
-            new int[] { 0, 3, 1, 2, 5, 0, 4, 1, 7, 2, 3, 0, 6, 1, 4, 2, 5, 0, 1, 3 },
-            new int[] { 1, 2, 0, 4, 1, 3, 0, 5, 2, 7, 1, 0, 6, 3, 2, 4, 0, 1, 5, 2 }
+            new int[] { 0, 1, 0, 2, 7, 0, 1, 3, 0, 1, 4, 0, 1, 5, 7, 0, 1, 6, 2, 3 },
+            new int[] { 1, 0, 2, 0, 7, 1, 0, 3, 1, 0, 4, 1, 0, 7, 5, 0, 1, 6, 3, 2 },
+            new int[] { 0, 0, 1, 2, 0, 7, 1, 3, 0, 1, 5, 0, 4, 1, 0, 6, 1, 7, 3, 2 },
+            new int[] { 1, 0, 3, 0, 1, 2, 0, 7, 1, 0, 4, 1, 0, 5, 3, 0, 1, 6, 2, 0 },
+            new int[] { 0, 1, 0, 2, 1, 0, 3, 7, 0, 1, 4, 0, 1, 5, 0, 6, 1, 3, 0, 2 }
         };
 
         /// <summary>
