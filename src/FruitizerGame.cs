@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using RENNONEX.Core;
+using RENNONEX.Core.Timer;
 using RENNONEX.Core.Widgets;
 using RENNONEX.Objects;
 using Fruitizer.Core.Data.Games;
@@ -27,6 +28,9 @@ namespace Fruitizer
         private Player player;
         private Slotmachine slotmachine;
         private Widget[] particles;
+
+        // the feature content is unloaded once the feature board has faded out
+        private SimpleTimer featureBoardFade = new SimpleTimer();
 
         private KeyboardState lastKeys;
 
@@ -98,6 +102,17 @@ namespace Fruitizer
                 if (effect.Visible)
                     effect.Update(gameTime);
 
+            if (featureBoardFade.Enabled)
+            {
+                featureBoardFade.Update(gameTime);
+
+                if (!featureBoardFade.Enabled)
+                {
+                    slotmachine.UnloadFeatureContent();
+                    manager.ContentByName("feature").Unload();
+                }
+            }
+
             base.Update(gameTime);
         }
 
@@ -146,8 +161,7 @@ namespace Fruitizer
                     slotmachine.Feature = false;
                     slotmachine.ResetLocked();
                     slotmachine.ShowFeatureGameboard(false);
-                    slotmachine.UnloadFeatureContent();
-                    manager.ContentByName("feature").Unload();
+                    featureBoardFade.Start(TimeSpan.FromMilliseconds(500));
                 }
             }
             else

@@ -38,7 +38,6 @@ namespace RENNONEX.Core.Widgets
     public class Widget : IWidget
     {
         protected IWidgetManager manager;
-        protected IWidget parent;
 
         private TimeBasedAnimation fade = new TimeBasedAnimation();
         private bool faded;
@@ -46,7 +45,6 @@ namespace RENNONEX.Core.Widgets
         public Widget(IWidgetManager manager, IWidget parent)
         {
             this.manager = manager;
-            this.parent = parent;
         }
 
         public virtual Vector2 Position { get; set; }
