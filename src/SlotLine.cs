@@ -398,7 +398,7 @@ namespace Fruitizer.Reels
         {
             for (int i = 0; i < ReelInfo.ReelCount; i++)
             {
-                slots[i] = (int)matrix.GetValues(this.lineIndex, i);
+                stops[i] = (int)matrix.GetValues(this.lineIndex, i);
             }
 
             int[] virtualSlots = new int[this.virtualReel.SlotCount];
@@ -480,8 +480,8 @@ namespace Fruitizer.Reels
             // Fills the four strip cells near the end, where a spin starts, so the next spin
             // begins from the restored column.
             slots[virtualReel.SlotCount - 5] = (int)matrix.GetValues(this.lineIndex, 0);
-            slots[virtualReel.SlotCount - 4] = (int)matrix.GetValues(this.lineIndex, 0);
-            slots[virtualReel.SlotCount - 3] = (int)matrix.GetValues(this.lineIndex, 0);
+            slots[virtualReel.SlotCount - 4] = (int)matrix.GetValues(this.lineIndex, 1);
+            slots[virtualReel.SlotCount - 3] = (int)matrix.GetValues(this.lineIndex, 2);
             slots[virtualReel.SlotCount - 2] = (int)matrix.GetValues(this.lineIndex, 0);
             virtualReel.SetSlots(slots);
 

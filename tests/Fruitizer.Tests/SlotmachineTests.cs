@@ -93,6 +93,7 @@ namespace Fruitizer.Tests
                 line.CopyTo(saved);
 
             TestMachine second = new TestMachine(TestMachine.NoWinStrips);
+            TestMachine third = new TestMachine(TestMachine.NoWinStrips);
             SlotMatrix copied = new SlotMatrix();
             foreach (SlotLine line in second.Machine.SlotLines)
             {
@@ -100,12 +101,18 @@ namespace Fruitizer.Tests
                 line.CopyFrom(saved);
                 line.CopyTo(copied);
             }
+            // CopyFrom alone restores the symbols too
+            foreach (SlotLine line in third.Machine.SlotLines)
+                line.CopyFrom(saved);
 
             for (int reel = 0; reel < 5; reel++)
             {
                 Assert.Equal(first.Machine.StopValues.ReelIndex[reel], copied.ReelIndex[reel]);
                 for (int row = 0; row < 3; row++)
+                {
                     Assert.Equal(first.Machine.SlotLines[reel].Symbol(row), second.Machine.SlotLines[reel].Symbol(row));
+                    Assert.Equal(first.Machine.SlotLines[reel].Symbol(row), third.Machine.SlotLines[reel].Symbol(row));
+                }
             }
         }
 
