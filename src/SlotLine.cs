@@ -35,9 +35,9 @@ namespace Fruitizer.Reels
         private Vector2 position;
 
         private int offs;
-        private int[] stops = new int[ReelInfo.ReelCount];
-        private bool[] animated = new bool[ReelInfo.ReelCount];
-        private bool[] light = new bool[ReelInfo.ReelCount];
+        private int[] stops = new int[ReelInfo.RowCount];
+        private bool[] animated = new bool[ReelInfo.RowCount];
+        private bool[] light = new bool[ReelInfo.RowCount];
         private int reelIndex = -1;
         private TimeBasedAnimation animation = new TimeBasedAnimation();
 
@@ -106,16 +106,16 @@ namespace Fruitizer.Reels
             this.slotMachine = (Slotmachine)parent;
             this.lineIndex = lineIndex;
 
-            for (int i = 0; i < ReelInfo.ReelCount; i++)
+            for (int i = 0; i < ReelInfo.RowCount; i++)
             {
                 this.light[i] = true;
             }
 
             // Later reels get longer strips, so with equal speeds they spin longer and stop one
             // after another from left to right.
-            this.slots = new int[ 4 * ReelInfo.ReelCount + lineIndex * (ReelInfo.ReelCount + 3)];
+            this.slots = new int[ 4 * ReelInfo.RowCount + lineIndex * (ReelInfo.RowCount + 3)];
 
-            this.virtualReel = new VirtualReel(4 * ReelInfo.ReelCount + lineIndex * (ReelInfo.ReelCount + 3),slotMachine);
+            this.virtualReel = new VirtualReel(4 * ReelInfo.RowCount + lineIndex * (ReelInfo.RowCount + 3),slotMachine);
             this.animationReelrun = new SymbolMovieAnimation("Games/Fruitizer/Symbols/animation_reelrun", 14, 15, SlotAnimationType.None);
             this.animationReelrun.Type = AnimationType.RunOnce;
         }
@@ -297,9 +297,9 @@ namespace Fruitizer.Reels
                     if (this.virtualReel.SpinPosition < 0)
                     {
                         // Wraps a negative position back to the top of the strip, leaving out the
-                        // last ReelCount symbols so that a whole window of symbols is always
+                        // last RowCount symbols so that a whole window of symbols is always
                         // available below the wrap point.
-                        this.virtualReel.SpinPosition = (this.virtualReel.SlotCount - ReelInfo.ReelCount) * ReelInfo.Height - Math.Abs(this.virtualReel.SpinPosition);
+                        this.virtualReel.SpinPosition = (this.virtualReel.SlotCount - ReelInfo.RowCount) * ReelInfo.Height - Math.Abs(this.virtualReel.SpinPosition);
                     }
                 }
             }
@@ -314,7 +314,7 @@ namespace Fruitizer.Reels
                 spriteBatch.Draw(this.textureBonusReel, this.Position - new Vector2(0,1), this.FadeColor * animationbonusreel.Position);
             }
 
-            Rectangle rect = new Rectangle((int)Position.X, (int)Position.Y-1, ReelInfo.Width, ReelInfo.Height * ReelInfo.ReelCount);
+            Rectangle rect = new Rectangle((int)Position.X, (int)Position.Y-1, ReelInfo.Width, ReelInfo.Height * ReelInfo.RowCount);
 
             if ((this.spinningFlag || this.stopFlag) && !this.breakFlag)
             {
@@ -323,7 +323,7 @@ namespace Fruitizer.Reels
             else
             {
                 Boolean animationenabled = false;
-                for (int i = 0; i < ReelInfo.ReelCount; i++)
+                for (int i = 0; i < ReelInfo.RowCount; i++)
                 {
                     if (this.animated[i])
                     {
@@ -337,7 +337,7 @@ namespace Fruitizer.Reels
                 if (!animationenabled || this.virtualReel.SpinPosition == this.stopValue && !this.breakFlag)
                 {
                     Vector2 pos = this.Position;
-                    for (int i = 0; i < ReelInfo.ReelCount; i++)
+                    for (int i = 0; i < ReelInfo.RowCount; i++)
                     {
                         if (!this.animated[i] && !SlotInfo.IsBonus((SlotSymbol)this.stops[i]))
                         {
@@ -386,7 +386,7 @@ namespace Fruitizer.Reels
 
         public void CopyTo(SlotMatrix matrix)
         {
-            for (int i = 0; i < ReelInfo.ReelCount; i++)
+            for (int i = 0; i < ReelInfo.RowCount; i++)
             {
                 matrix.SetValues(this.lineIndex, i, (SlotSymbol)this.stops[i]);
             }
@@ -396,7 +396,7 @@ namespace Fruitizer.Reels
 
         public void CopyFrom(SlotMatrix matrix)
         {
-            for (int i = 0; i < ReelInfo.ReelCount; i++)
+            for (int i = 0; i < ReelInfo.RowCount; i++)
             {
                 stops[i] = (int)matrix.GetValues(this.lineIndex, i);
             }
@@ -404,7 +404,7 @@ namespace Fruitizer.Reels
             int[] virtualSlots = new int[this.virtualReel.SlotCount];
             // GenerateStripe is called only for its fill of virtualSlots; the reelIndex it writes
             // is replaced straight away by the saved value from the matrix.
-            this.slotMachine.PARSheet.GenerateStripe(virtualSlots, this.LineIndex, ReelInfo.ReelCount, ref reelIndex);
+            this.slotMachine.PARSheet.GenerateStripe(virtualSlots, this.LineIndex, ReelInfo.RowCount, ref reelIndex);
 
             reelIndex = matrix.ReelIndex[lineIndex];
 
@@ -413,9 +413,9 @@ namespace Fruitizer.Reels
                 slots[i] = virtualSlots[i];
             }
 
-            // Writes the ReelCount visible stops into the slots just before the last one, so the
+            // Writes the RowCount visible stops into the slots just before the last one, so the
             // stops are in view at the starting SpinPosition set below.
-            int k = ReelInfo.ReelCount + 1;
+            int k = ReelInfo.RowCount + 1;
             int j = 0;
             while (k >= 2)
             {
@@ -425,7 +425,7 @@ namespace Fruitizer.Reels
             }
 
             virtualReel.SetSlots(slots);
-            virtualReel.SpinPosition = ReelInfo.Height * (this.virtualReel.SlotCount - ReelInfo.ReelCount);
+            virtualReel.SpinPosition = ReelInfo.Height * (this.virtualReel.SlotCount - ReelInfo.RowCount);
         }
 
         public override void AddedToManager()
@@ -461,11 +461,11 @@ namespace Fruitizer.Reels
 
         protected void GenerateSlots()
         {
-            this.slotMachine.PARSheet.GenerateStripe(this.slots, this.LineIndex, ReelInfo.ReelCount, ref this.reelIndex);
+            this.slotMachine.PARSheet.GenerateStripe(this.slots, this.LineIndex, ReelInfo.RowCount, ref this.reelIndex);
 
             // Reads the visible stops from the same strip positions that CopyFrom writes to and
             // that Spin starts from, so the first spin scrolls away from what is shown.
-            int j = ReelInfo.ReelCount + 2;
+            int j = ReelInfo.RowCount + 2;
             for (int i = this.stops.GetLowerBound(0); i <= this.stops.GetUpperBound(0); i++)
             {
                 this.stops[i] = this.slots[this.virtualReel.SlotCount - j];
@@ -499,16 +499,16 @@ namespace Fruitizer.Reels
         {
             // The strip length grows with the spin order, so a reel spun later travels further
             // before it stops.
-            this.virtualReel.Init(4 * ReelInfo.ReelCount + order * (ReelInfo.ReelCount + 1)+4);
+            this.virtualReel.Init(4 * ReelInfo.RowCount + order * (ReelInfo.RowCount + 1)+4);
             this.slots = new int[this.virtualReel.SlotCount];
 
-            int[] symbolsLoose = new int[ReelInfo.ReelCount];
-            for (int i = 0; i < ReelInfo.ReelCount; i++)
+            int[] symbolsLoose = new int[ReelInfo.RowCount];
+            for (int i = 0; i < ReelInfo.RowCount; i++)
             {
                 symbolsLoose[i] = this.stops[i];
             }
 
-            for (int i = 0; i < ReelInfo.ReelCount; i++)
+            for (int i = 0; i < ReelInfo.RowCount; i++)
             {
                 this.stops[i] = (int)matrix.GetValues(this.LineIndex, i);
             }
@@ -517,13 +517,13 @@ namespace Fruitizer.Reels
             // GenerateStripe moves reelIndex forward through the ref, so it is set one below the
             // drawn index to produce the strip for that index.
             this.reelIndex = slotMachine.StopValues.ReelIndex[this.lineIndex] - 1;
-            this.slotMachine.PARSheet.GenerateStripe(virtualSlots, this.LineIndex, ReelInfo.ReelCount, ref this.reelIndex);
+            this.slotMachine.PARSheet.GenerateStripe(virtualSlots, this.LineIndex, ReelInfo.RowCount, ref this.reelIndex);
             for (int i = slots.GetLowerBound(0); i <= slots.GetUpperBound(0); i++)
             {
                 slots[i] = virtualSlots[i];
             }
 
-            // The drawn outcome is placed at strip index 4, which stopValue (ReelCount * Height)
+            // The drawn outcome is placed at strip index 4, which stopValue (RowCount * Height)
             // brings into view; this assumes three visible rows.
             this.slots[4] = this.stops[0];
             this.slots[5] = this.stops[1];
@@ -537,10 +537,10 @@ namespace Fruitizer.Reels
             this.spinningFlag = true;
             this.stopFlag = false;
             virtualReel.SetSlots(this.slots);
-            // Starts ReelCount + 3 symbols from the end, so the old symbols copied above are the
+            // Starts RowCount + 3 symbols from the end, so the old symbols copied above are the
             // ones visible at the start.
-            this.virtualReel.SpinPosition = ReelInfo.Height * (this.virtualReel.SlotCount - (ReelInfo.ReelCount + 3));
-            this.stopValue = ReelInfo.ReelCount * ReelInfo.Height;
+            this.virtualReel.SpinPosition = ReelInfo.Height * (this.virtualReel.SlotCount - (ReelInfo.RowCount + 3));
+            this.stopValue = ReelInfo.RowCount * ReelInfo.Height;
             this.distance = this.virtualReel.SpinPosition - this.stopValue;
             this.speed = 60;
             this.stopEventTriggered = false;

@@ -8,7 +8,7 @@ namespace Fruitizer.Logic
     public class SlotMatrix
     {
         public const int Reels = 5;
-        public const int Rows = ReelInfo.ReelCount;
+        public const int Rows = ReelInfo.RowCount;
 
         private static readonly Random random = new Random();
 

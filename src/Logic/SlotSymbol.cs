@@ -29,12 +29,12 @@ namespace Fruitizer.Logic
     }
 
     /// <summary>
-    /// Size of one reel: ReelCount is the number of rows a reel shows, Width and Height the size
+    /// Size of one reel: RowCount is the number of rows a reel shows, Width and Height the size
     /// of one symbol cell.
     /// </summary>
     public static class ReelInfo
     {
-        public const int ReelCount = 3;
+        public const int RowCount = 3;
         public const int Width = 222;
         public const int Height = 200;
 

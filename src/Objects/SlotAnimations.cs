@@ -72,7 +72,7 @@ namespace Fruitizer.Objects
                 {
                     SlotLine line = slotLines[c];
 
-                    for (int r = 0; r < ReelInfo.ReelCount; r++)
+                    for (int r = 0; r < ReelInfo.RowCount; r++)
                     {
                         SlotAnimationType type = Enabled ? types[c, r] : SlotAnimationType.None;
 
