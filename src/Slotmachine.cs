@@ -430,16 +430,16 @@ namespace Fruitizer.Reels
             {
                 // This flag is set when any reel has not stopped yet. The block below runs only
                 // once every reel is stopped.
-                bool allfinished = false;
+                bool stillspinning = false;
 
                 foreach (SlotLine line in slotLines)
                     if (!line.Stopped)
                     {
-                        allfinished = true;
+                        stillspinning = true;
                         break;
                     }
 
-                if (!allfinished)
+                if (!stillspinning)
                 {
                     if (!reelrunstopped)
                     {
@@ -643,25 +643,24 @@ namespace Fruitizer.Reels
         }
 
         /// <summary>
-        /// The variable named y holds the horizontal coordinate and x the vertical one. Reel i sits
-        /// at X = 69 + i * (ReelInfo.Width + 8), Y = 46, plus ReelOffset. For example, reel 2 is at
-        /// 69 + 2 * (Width + 8).
+        /// Reel i sits at X = 69 + i * (ReelInfo.Width + 8), Y = 46, plus ReelOffset. For example,
+        /// reel 2 is at 69 + 2 * (Width + 8).
         /// </summary>
         protected void InitLines()
         {
             // sets default line positioning
-            int x = 46;
-            int y = 69;
+            int y = 46;
+            int x = 69;
 
             for (int i = 0; i < 5; i++)
             {
                 SlotLine l = new SlotLine(manager, this, i);
-                l.Position = new Vector2(y, x) + ReelInfo.ReelOffset;
+                l.Position = new Vector2(x, y) + ReelInfo.ReelOffset;
                 l.Visible = false;
                 l.OnStop += new EventHandler(DoOnSlotStop);
                 slotLines.Add(l);
 
-                y += ReelInfo.Width + 8;
+                x += ReelInfo.Width + 8;
             }
         }
 
