@@ -174,9 +174,9 @@ namespace Fruitizer.Reels
                 this.showbonusreel = false;
             }
 
-            if ((this.spinningFlag || this.stopFlag))
+            if (this.spinningFlag || this.stopFlag)
             {
-                if ((this.stopFlag && !this.breakFlag))
+                if (this.stopFlag && !this.breakFlag)
                 {
                     // Runs one step per frame once the reel has reached its stop: case 0 leads to
                     // 2, then 3; case 3 starts the short pause and leads to 4; case 4 leads to 5;

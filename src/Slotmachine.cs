@@ -391,8 +391,6 @@ namespace Fruitizer.Reels
             sheetSymbols = null;
             sheetSymbolsBlur = null;
 
-            sheetSymbols = null;
-
             foreach (SlotLine line in slotLines)
                 line.UnLoadContent();
 
@@ -865,8 +863,6 @@ namespace Fruitizer.Reels
             int[,] ani = new int[5, 3];
 
             payLines.ToAnimationMap(ref ani, scatterCount > 2 || feature);
-
-            bool tb = PayLines.WinAlert;
 
             for (int c = ani.GetLowerBound(0); c <= ani.GetUpperBound(0); c++)
             {
