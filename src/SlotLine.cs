@@ -623,7 +623,7 @@ namespace Fruitizer.Reels
                     {
                         // If the second reel shows no second scatter, the highlights on every reel
                         // are removed; this assumes the machine has five reels.
-                        for (int i = 0; i < 5; i++)
+                        for (int i = 0; i < SlotMatrix.Reels; i++)
                         {
                             this.slotMachine.SlotLines[i].SetBonusReel(false);
                         }

@@ -300,7 +300,7 @@ namespace Fruitizer.Reels
 
             payLines = new PayLines();
 
-            animationMap = new int[5, 3];
+            animationMap = new int[SlotMatrix.Reels, SlotMatrix.Rows];
 
             aniPlayer = new AnimationPlayer(manager, this);
             aniPlayer.Visible = true;
@@ -352,7 +352,7 @@ namespace Fruitizer.Reels
         /// </summary>
         public override void Initialize()
         {
-            PARSheet.Initialize(5, 3);
+            PARSheet.Initialize(SlotMatrix.Reels, SlotMatrix.Rows);
 
             manager.Timer.AddTimer("finished_wait", TimeSpan.FromMilliseconds(320));
             manager.Timer.AddTimer("animation_wait", TimeSpan.FromSeconds(2));
@@ -650,7 +650,7 @@ namespace Fruitizer.Reels
             int y = 46;
             int x = 69;
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < SlotMatrix.Reels; i++)
             {
                 SlotLine l = new SlotLine(manager, this, i);
                 l.Position = new Vector2(x, y) + ReelInfo.ReelOffset;
@@ -860,7 +860,7 @@ namespace Fruitizer.Reels
         /// </summary>
         public void StartSlotAnimationByMap()
         {
-            int[,] ani = new int[5, 3];
+            int[,] ani = new int[SlotMatrix.Reels, SlotMatrix.Rows];
 
             payLines.ToAnimationMap(ref ani, scatterCount > 2 || feature);
 
@@ -889,7 +889,7 @@ namespace Fruitizer.Reels
 
         public void SwitchLightByMap()
         {
-            int[,] ani = new int[5, 3];
+            int[,] ani = new int[SlotMatrix.Reels, SlotMatrix.Rows];
 
             // creates a map for the animations
             payLines.ToAnimationMap(ref ani, feature);
@@ -905,7 +905,7 @@ namespace Fruitizer.Reels
 
         public void SwitchLightByLine(PayLine line, bool feature)
         {
-            int[,] ani = new int[5, 3];
+            int[,] ani = new int[SlotMatrix.Reels, SlotMatrix.Rows];
 
             // creates a map for the animations
             line.ToAnimationMap(ref ani, true, feature);
@@ -949,7 +949,7 @@ namespace Fruitizer.Reels
             {
                 foreach (SlotLine line in slotLines)
                 {
-                    for (int r = 0; r < 3; r++)
+                    for (int r = 0; r < SlotMatrix.Rows; r++)
                     {
                         line.SetAnimation(r, false);
                         line.SwitchLight(r, true);
@@ -981,7 +981,7 @@ namespace Fruitizer.Reels
         {
             foreach (SlotLine line in slotLines)
             {
-                for (int r = 0; r < 3; r++)
+                for (int r = 0; r < SlotMatrix.Rows; r++)
                 {
                     line.SwitchLight(r, value);
                 }

@@ -265,7 +265,7 @@ namespace Fruitizer.Reels
 
             int index = 0;
             byte[,] map = line.Map;
-            int[,] slotmap = new int[5, 3];
+            int[,] slotmap = new int[SlotMatrix.Reels, SlotMatrix.Rows];
             line.ToSlotMap(ref slotmap, true, false);
 
             for (int c = map.GetLowerBound(0); c <= map.GetUpperBound(0); c++)

@@ -21,9 +21,9 @@ namespace Fruitizer.Objects
         private AnimationPlayer player;
         private List<SlotLine> slotLines;
 
-        private SlotAnimationType[,] types = new SlotAnimationType[5, 3];
-        private bool[,] flipped = new bool[5, 3];
-        private bool[,] overlay = new bool[5, 3];
+        private SlotAnimationType[,] types = new SlotAnimationType[SlotMatrix.Reels, SlotMatrix.Rows];
+        private bool[,] flipped = new bool[SlotMatrix.Reels, SlotMatrix.Rows];
+        private bool[,] overlay = new bool[SlotMatrix.Reels, SlotMatrix.Rows];
 
         public bool Enabled;
 
