@@ -129,10 +129,6 @@ namespace Fruitizer.Reels
         public event EventHandler OnStopAnimation;
         public event EventHandler OnAnimation;
 
-        #endregion
-
-        #region Events
-
         /// <summary>
         /// Particles only start for a win alert, and their content is only loaded in
         /// ThreadLoadContent when WinAlert is set. Once the win plays, the spin may be cut short.

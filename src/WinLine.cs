@@ -97,10 +97,6 @@ namespace Fruitizer.Reels
             base.UnLoadContent();
         }
 
-        #endregion
-        
-        #region Overridden Methods (2)
-
         public override void Draw(SpriteBatch spriteBatch)
         {
             if (visstate)
@@ -282,9 +278,6 @@ namespace Fruitizer.Reels
                 }
             }
         }
-
-        #endregion
-        #region Helpers (2)
 
         public void PreProcessLine()
         {
