@@ -502,10 +502,10 @@ namespace Fruitizer.Reels
             this.virtualReel.Init(4 * ReelInfo.RowCount + order * (ReelInfo.RowCount + 1)+4);
             this.slots = new int[this.virtualReel.SlotCount];
 
-            int[] symbolsLoose = new int[ReelInfo.RowCount];
+            int[] previousStops = new int[ReelInfo.RowCount];
             for (int i = 0; i < ReelInfo.RowCount; i++)
             {
-                symbolsLoose[i] = this.stops[i];
+                previousStops[i] = this.stops[i];
             }
 
             for (int i = 0; i < ReelInfo.RowCount; i++)
@@ -530,9 +530,9 @@ namespace Fruitizer.Reels
             this.slots[6] = this.stops[2];
             // The symbols shown before the spin are copied to the strip where it starts, so the
             // reel begins moving from what was on screen.
-            this.slots[this.virtualReel.SlotCount - 5] = symbolsLoose[0];
-            this.slots[this.virtualReel.SlotCount - 4] = symbolsLoose[1];
-            this.slots[this.virtualReel.SlotCount - 3] = symbolsLoose[2];
+            this.slots[this.virtualReel.SlotCount - 5] = previousStops[0];
+            this.slots[this.virtualReel.SlotCount - 4] = previousStops[1];
+            this.slots[this.virtualReel.SlotCount - 3] = previousStops[2];
 
             this.spinningFlag = true;
             this.stopFlag = false;
